@@ -5,7 +5,7 @@ using System.Text;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 
-using pelvedorCom;
+using elensCom;
 
 namespace MivaVan
 {
@@ -158,9 +158,9 @@ namespace MivaVan
             double OldCalibration = (double)tb_Calibration.Value / 1000f;
 
             // calc circ.
-            double[] pt1 = pelvedorCom.pelvedorCom.ShapeToDouble(Shape);
+            double[] pt1 = elensCom.elensCom.ShapeToDouble(Shape);
             double[] pt0 = new double[pt1.Length];
-            pelvedorCom.LensView lv = new pelvedorCom.LensView();
+            elensCom.LensView lv = new elensCom.LensView();
             for (int i = 0; i < pt1.Length; i++)
             {
                 pt0[i] = pt1[i] + OldCalibration;
@@ -169,7 +169,7 @@ namespace MivaVan
             double CurrCirc = lv.Circum;
             
             // prompt for size.
-            pelvedorCom.Prompt p = new pelvedorCom.Prompt("Circumference", "Shape size",CurrCirc.ToString("F2"));
+            elensCom.Prompt p = new elensCom.Prompt("Circumference", "Shape size",CurrCirc.ToString("F2"));
             DialogResult dr = p.ShowDialog();
             if (dr != DialogResult.OK) {
                 return;

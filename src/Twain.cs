@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Data;
+using GdiPlusLib;
 
 public class ImageScannedEventArgs : EventArgs
 {

@@ -6,7 +6,6 @@ namespace MivaVan
 	using System.Data;
 	using System.Windows.Forms;
 	using Elens;
-	using Elens.core.FileRW;
 	using Elens.core;
 
 	public class elens : System.Windows.Forms.Form

@@ -93,10 +93,10 @@ namespace MivaVan {
                 // runs nothing and leaves the connection unopened.
                 switch(mode) {
                     case (1):
-						executeSql(sqlStmt);
+						executeSql(sqlStmt, parms);
                         break;
                     case (2):
-						execSqlReader(sqlStmt);
+						execSqlReader(sqlStmt, parms);
                         break;
                     case (3):
 						execSqlDataSet(sqlStmt, MappingName);
@@ -111,7 +111,7 @@ namespace MivaVan {
 						executeProcDataSet(sqlStmt, MappingName, parms);
                         break;
                     case (7):
-						executeScalar(sqlStmt);
+						executeScalar(sqlStmt, parms);
                         break;
                     case (8):
 						executeSqlParam(sqlStmt, parms);
@@ -169,9 +169,10 @@ namespace MivaVan {
 				myDataSet=null;
 			}
 		}
-        private void executeScalar(String sqlStmt) {
+        private void executeScalar(String sqlStmt, SqlParameter[] parms) {
             cmd = new SqlCommand(sqlStmt, con);
             cmd.CommandTimeout = cmdTimeout;
+            if (parms != null) cmd.Parameters.AddRange(parms);
             con.Open();
             myScalar = cmd.ExecuteScalar();
             // A NULL result becomes null, so null means either no rows or a NULL value.
@@ -183,9 +184,10 @@ namespace MivaVan {
             closelocal();
         }
 
-        private void executeSql(String sqlStmt) {
+        private void executeSql(String sqlStmt, SqlParameter[] parms) {
 			cmd=new SqlCommand(sqlStmt, con);
             cmd.CommandTimeout = cmdTimeout;
+            if (parms != null) cmd.Parameters.AddRange(parms);
             con.Open();
 			cmd.ExecuteNonQuery();
             // @@identity is read on the same open connection because its value is scoped to the
@@ -207,9 +209,10 @@ namespace MivaVan {
         /// The connection stays open so the reader can be used. The caller must call Dispose or
         /// close to release both.
         /// </summary>
-        private void execSqlReader(String sqlStmt){
+        private void execSqlReader(String sqlStmt, SqlParameter[] parms){
             cmd = new SqlCommand(sqlStmt, con);
             cmd.CommandTimeout = cmdTimeout;
+            if (parms != null) cmd.Parameters.AddRange(parms);
             con.Open();
             myReader = cmd.ExecuteReader();
         }

@@ -20,6 +20,9 @@ namespace MivaVan
         {
             if (disposing && components != null)
             {
+                // Mono finalizes the tray icon again at exit, even after Dispose, and that finalizer
+                // hangs or crashes the exit while the icon still counts as visible.
+                notifyIcon1.Visible = false;
                 components.Dispose();
             }
             base.Dispose(disposing);

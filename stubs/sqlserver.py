@@ -275,5 +275,6 @@ if __name__ == '__main__':
 	args = ap.parse_args()
 	DB_PATH = args.db
 	open_db().close()
-	print('sqlserver stand-in on 127.0.0.1:%d, database %s' % (args.port, DB_PATH), flush=True)
-	Server(('127.0.0.1', args.port), Client).serve_forever()
+	server = Server(('127.0.0.1', args.port), Client)
+	print('listening on 127.0.0.1:%d, database %s' % (args.port, DB_PATH), flush=True)
+	server.serve_forever()

@@ -165,7 +165,7 @@ namespace MivaVan
             {
                 pt0[i] = pt1[i] + OldCalibration;
             }
-            lv.pt = pt1;
+            lv.pt = pt0;
             double CurrCirc = lv.Circum;
             
             // prompt for size.

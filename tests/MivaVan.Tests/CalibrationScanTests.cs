@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace MivaVan.Tests
+{
+	public class CalibrationScanTests : ProgramTest
+	{
+		static double[] Circle(double r)
+		{
+			return Enumerable.Repeat(r, 400).ToArray();
+		}
+
+		[Fact]
+		public void SavedSizeOffsetMakesTheNextTracingLarger()
+		{
+			SizeCalibration s = Open(new SizeCalibration(""));
+			for (int i = 0; i < 100; i++)
+				Get<Button>(s, "b_Larger").PerformClick();
+			Get<Button>(s, "b_Save").PerformClick();
+			Assert.Equal(0.1, SizeCalibration.LoadTracerSizeCalibration().OffsetEachRadianBy, 6);
+
+			Form1 f = StartProgram();
+			Call(f, "GotJob", Tracing("6001", 18m, Circle(20)));
+			Assert.All(View(f).pt, r => Assert.Equal(20.10, r, 6));
+			Assert.All(File.ReadAllLines("envoywch.tmp").Skip(1), r => Assert.Equal("2010", r));
+			// The lens size dialog gets the tracing as it came, without the offset.
+			Assert.StartsWith("20.00\r\n", Get<string>(f, "ShapeForCalibration"));
+		}
+
+		[Fact]
+		public void AutoCalibrationMovesTheOffsetToTheTypedCircumference()
+		{
+			// A saved offset of 0.5 mm; the last tracing is a circle of radius 20 mm (20.5 as delivered).
+			SizeCalibration s = Open(new SizeCalibration(""));
+			Get<TrackBar>(s, "tb_Calibration").Value = 500;
+			Get<Button>(s, "b_Save").PerformClick();
+
+			string asked = null;
+			Answer(d =>
+			{
+				if (d is elensCom.Prompt p)
+				{
+					asked = p.GetResult();
+					Get<TextBox>(p, "tb_Value").Text = (2 * Math.PI * 20.2).ToString("F2");
+					Get<Button>(p, "b_OK").PerformClick();
+				}
+				else if (d.Text == "Auto Calib Complete")
+					d.Close();
+				else
+					return false;
+				return true;
+			});
+			s = Open(new SizeCalibration(string.Join("\r\n", Enumerable.Repeat("20.00", 400))));
+			Get<Button>(s, "b_Auto").PerformClick();
+
+			Assert.Equal(2 * Math.PI * 20.5, double.Parse(asked), 1);
+			Assert.InRange(Get<TrackBar>(s, "tb_Calibration").Value, 190, 210);
+		}
+
+		[Fact]
+		public void ScanDialogNeedsASideAndShowsItsAdvancedConfig()
+		{
+			List<string> warnings = new List<string>();
+			Answer(d => { if (d is elens) return false; warnings.Add(d.Text); d.Close(); return true; });
+			elens el = Open(new elens());
+			el.b_Continue_Click(null, EventArgs.Empty);
+			PumpUntil(() => warnings.Count == 1);
+			Assert.Equal("Can't continue scanning", warnings[0]);
+
+			Call(el, "b_NewProfile_Click", null, EventArgs.Empty);
+			Assert.Equal("600", Get<ComboBox>(el, "cb_DPI").SelectedItem);
+			Assert.Equal("512", Get<ComboBox>(el, "cb_TracingPoints").SelectedItem);
+			Assert.False(Get<Panel>(el, "p_Start").Visible);
+			Call(el, "b_Return_Click", null, EventArgs.Empty);
+			Assert.True(Get<Panel>(el, "p_Start").Visible);
+		}
+
+		[Fact]
+		public void SavedDisplayCalibrationDrawsAtRealSize()
+		{
+			LensViewSimple v = new LensViewSimple { pt = Ellipse(50, 30, 400), rightsideonly = true, Size = new Size(600, 400) };
+			Assert.InRange(DrawnWidth(v), 500, 600);
+
+			// The 200 px rulers measure 50 mm: 4 pixels per mm.
+			DisplayCalibration d = Open(new DisplayCalibration());
+			Get<TextBox>(d, "tb_Horizontal").Text = "50";
+			Get<TextBox>(d, "tb_Vertical").Text = "50";
+			Get<Button>(d, "b_Save").PerformClick();
+			Assert.InRange(DrawnWidth(v), 199, 203);
+		}
+
+		static int DrawnWidth(Control c)
+		{
+			using (Bitmap b = new Bitmap(c.Width, c.Height))
+			{
+				c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+				int[] xs = Enumerable.Range(0, b.Width).Where(x => Enumerable.Range(0, b.Height).Any(y => b.GetPixel(x, y).GetBrightness() < 0.5)).ToArray();
+				return xs.Max() - xs.Min() + 1;
+			}
+		}
+	}
+}

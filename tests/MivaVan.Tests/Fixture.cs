@@ -41,6 +41,7 @@ namespace MivaVan.Tests
 				if (!p.HasExited)
 					p.Kill();
 			Directory.SetCurrentDirectory(oldDir);
+			Directory.Delete(Dir, true);
 		}
 
 		public static string Repo

@@ -24,6 +24,7 @@ namespace MivaVan.Tests
 		protected readonly string Dir;
 		readonly string oldDir;
 		readonly List<Process> stubs = new List<Process>();
+		readonly List<System.Windows.Forms.Timer> timers = new List<System.Windows.Forms.Timer>();
 
 		protected ProgramTest()
 		{
@@ -35,6 +36,8 @@ namespace MivaVan.Tests
 
 		public virtual void Dispose()
 		{
+			foreach (System.Windows.Forms.Timer t in timers)
+				t.Dispose();
 			foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
 				f.Dispose();
 			foreach (Process p in stubs)
@@ -104,9 +107,10 @@ namespace MivaVan.Tests
 		}
 
 		/// <summary>Answers the modal dialogs that open meanwhile: the handler gets each open form.</summary>
-		protected static System.Windows.Forms.Timer Answer(Func<Form, bool> handler)
+		protected void Answer(Func<Form, bool> handler)
 		{
 			System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 100 };
+			timers.Add(t);
 			t.Tick += (s, e) =>
 			{
 				foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
@@ -114,7 +118,6 @@ namespace MivaVan.Tests
 						break;
 			};
 			t.Start();
-			return t;
 		}
 
 		/// <summary>Sets the tracer port and the program's settings through the Communications dialog.</summary>

@@ -61,7 +61,7 @@ namespace MivaVan
 		/// <summary>
 		/// An absent or unreadable file gives the defaults.
 		/// </summary>
-		private static T ReadXml<T>(string path) where T : new()
+		internal static T ReadXml<T>(string path) where T : new()
 		{
 			if (File.Exists(path))
 			{
@@ -80,7 +80,7 @@ namespace MivaVan
 			return new T();
 		}
 
-		private static void WriteXml<T>(string path, T obj)
+		internal static void WriteXml<T>(string path, T obj)
 		{
 			using (XmlTextWriter xmlWriter = new XmlTextWriter(path, Encoding.UTF8))
 			{

@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Xml;
-using System.Text;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 
@@ -43,27 +40,7 @@ namespace MivaVan
 		static string ConfigPath = "DisplayCalibration.xml";
 		public static ScreenCalibration LoadDisplayCalibration()
 		{
-			if (File.Exists(ConfigPath))
-			{
-				try
-				{
-					XmlSerializer serializer = new XmlSerializer(typeof(ScreenCalibration));
-					XmlTextReader xmlReader = new XmlTextReader(ConfigPath);
-					xmlReader.XmlResolver = null;
-					try
-					{
-						return (ScreenCalibration)serializer.Deserialize(xmlReader);
-					}
-					finally
-					{
-						xmlReader.Close();
-					}
-				}
-				catch
-				{
-				}
-			}
-			return new ScreenCalibration();
+			return Configuration.ReadXml<ScreenCalibration>(ConfigPath);
 		}
 
 		public DisplayCalibration()
@@ -204,13 +181,7 @@ namespace MivaVan
 			sc.HorizontalPixelsPerMM = RulerPixels / h;
 			sc.VerticalPixelsPerMM = RulerPixels / v;
 
-			File.Delete(ConfigPath);
-
-			XmlSerializer serializer = new XmlSerializer(typeof(ScreenCalibration));
-			XmlTextWriter xmlWriter = new XmlTextWriter(ConfigPath, Encoding.UTF8);
-			xmlWriter.Formatting = Formatting.Indented;
-			serializer.Serialize(xmlWriter, sc);
-			xmlWriter.Close();
+			Configuration.WriteXml(ConfigPath, sc);
 
 			this.DialogResult = DialogResult.OK;
 			this.Close();

@@ -81,6 +81,44 @@ namespace MivaVan.Tests
 		}
 
 		[Fact]
+		public void ScanOfABlueOutlineGivesItsShape()
+		{
+			// A 3.5 inch scan at 600 dpi of a blue circle 7 mm across. (libgdiplus can't test points
+			// against a larger shape at the 1/200 mm the sizing pass works in: it aborts the process.)
+			Bitmap scan = new Bitmap(2100, 2100, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			using (Graphics g = Graphics.FromImage(scan))
+			{
+				g.Clear(Color.White);
+				float d = 7 / 25.4f * 600;
+				g.DrawEllipse(new Pen(Color.Blue, 6), 1050 - d / 2, 1050 - d / 2, d, d);
+			}
+			List<string> messages = new List<string>();
+			Answer(d => { if (d is elens) return false; messages.Add(d.Text); d.Close(); return true; });
+			elens el = Open(new elens());
+			elens.MinED = 2;
+			Call(el, "b_Right_Click", null, EventArgs.Empty);
+			try
+			{
+				el.b_Continue_Click(null, EventArgs.Empty);
+			}
+			catch (NullReferenceException)
+			{
+				// Under Mono TwainMan's message-only window can't be made; the scan is handed over below.
+			}
+
+			Call(el, "EndingScan", null, new ImageScannedEventArgs(scan));
+
+			Assert.Empty(messages);
+			Assert.Equal(DialogResult.OK, el.DialogResult);
+			Assert.Equal(512, el.l_Preview.pt.Length);
+			// The inside of the outline, drawn into a bitmap 0.3165 inch smaller: that much smaller.
+			double inner = (7 - 6 * 25.4 / 600) * (2100 - (int)(0.3165354330708661 * 600)) / 2100.0;
+			Assert.Equal(inner, el.l_Preview.ED, 0.15);
+			Assert.Equal(inner, el.l_Preview.A, 0.15);
+			Assert.Equal(inner, el.l_Preview.B, 0.15);
+		}
+
+		[Fact]
 		public void SavedDisplayCalibrationDrawsAtRealSize()
 		{
 			LensViewSimple v = new LensViewSimple { pt = Ellipse(50, 30, 400), rightsideonly = true, Size = new Size(600, 400) };

@@ -95,6 +95,7 @@ namespace MivaVan.Tests
 			List<string> messages = new List<string>();
 			Answer(d => { if (d is elens) return false; messages.Add(d.Text); d.Close(); return true; });
 			elens el = Open(new elens());
+			// Rays start at the minimum ED (9 mm, set by the constructor); the small outline needs less.
 			elens.MinED = 2;
 			Call(el, "b_Right_Click", null, EventArgs.Empty);
 			try

@@ -27,14 +27,14 @@ parser.add_argument("--format", type=int, default=1, help="TRCFMT format number"
 
 
 def radii(opt):
-    """Radii in mm, point i at 360*i/N degrees counter-clockwise from 3 o'clock."""
+    """Radii in mm, point i at 360*i/N degrees counter-clockwise from 12 o'clock, seen from the front."""
     if opt.radii:
         with open(opt.radii) as f:
             return [float(s) for s in f if s.strip()]
     a, b = (opt.box or [50.0, 30.0])
     a, b = a / 2, b / 2
     n = opt.points
-    return [1 / math.hypot(math.cos(t) / a, math.sin(t) / b)
+    return [1 / math.hypot(math.sin(t) / a, math.cos(t) / b)
             for t in (2 * math.pi * i / n for i in range(n))]
 
 
@@ -52,7 +52,7 @@ def tracing(opt):
     r = radii(opt)
     n = len(r)
     sides = {"R": [("R", r)], "L": [("L", r)],
-             "B": [("R", r), ("L", [r[(n // 2 - i) % n] for i in range(n)])]}[opt.side]
+             "B": [("R", r), ("L", [r[(n - i) % n] for i in range(n)])]}[opt.side]
     rec = [] if opt.job is None else ["JOB=" + opt.job]
     rec.append("DBL=%.2f" % opt.dbl)
     base = 530.0 / 4  # sphere radius of a 4 D base curve, mm

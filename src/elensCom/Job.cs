@@ -2,7 +2,8 @@ namespace elensCom
 {
 	/// <summary>
 	/// One tracing as received from the tracer. Shape and ZData are radii in mm, one per line with
-	/// two decimals; both are "" for a side that was not traced. Nothing in a Job is null.
+	/// two decimals, point 0 at 12 o'clock and counter-clockwise seen from the front (see elensCom);
+	/// both are "" for a side that was not traced. Nothing in a Job is null.
 	/// </summary>
 	public class Job
 	{

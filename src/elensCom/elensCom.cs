@@ -16,8 +16,9 @@ namespace elensCom
 	/// REQ=INI and the host answers ANS=INI (plus TRCFMT=1 when bRestrictMaxTraceModeToAscii).
 	/// A tracing: JOB= (optional), DBL= (mm), per traced side TRCFMT=1;N;E;R|L;F with R= records
 	/// (1/100 mm, ';'-separated) and optionally ZFMT=1;N;E;R|L;F with Z= records.
-	/// Shape text: radii in mm, one per line, two decimals, CRLF; point i of N lies at 360*i/N
-	/// degrees counter-clockwise from 3 o'clock, seen from the front.
+	/// Shape text: radii in mm, one per line, two decimals, CRLF. There and in the R=/Z= records point i
+	/// of N lies at 360*i/N degrees counter-clockwise from 12 o'clock, seen from the front (as
+	/// elens.ScanBlock builds its points).
 	/// </summary>
 	public class elensCom
 	{
@@ -239,14 +240,14 @@ namespace elensCom
 			return string.Join(CRLF, s);
 		}
 
-		/// <summary>Mirrors a left shape (or z data) left-right: out[i] = in[(N/2 - i) mod N].</summary>
+		/// <summary>Mirrors a left shape (or z data) left-right about 12 o'clock: out[i] = in[(N - i) mod N].</summary>
 		public static string ShapeFlipSideLeft(string shape)
 		{
 			double[] pt = ShapeToDouble(shape);
 			int n = pt.Length;
 			double[] o = new double[n];
 			for (int i = 0; i < n; i++)
-				o[i] = pt[((n / 2 - i) % n + n) % n];
+				o[i] = pt[(n - i) % n];
 			return ShapeToText(o);
 		}
 

@@ -122,7 +122,7 @@ namespace MivaVan.Tests
 		[Fact]
 		public void SavedDisplayCalibrationDrawsAtRealSize()
 		{
-			LensViewSimple v = new LensViewSimple { pt = Ellipse(50, 30, 400), rightsideonly = true, Size = new Size(600, 400) };
+			LensViewSimple v = new LensViewSimple { pt = elensCom.elensCom.ShapeRotate(100, Ellipse(50, 30, 400), false), rightsideonly = true, Size = new Size(600, 400) };
 			Assert.InRange(DrawnWidth(v), 500, 600);
 
 			// The 200 px rulers measure 50 mm: 4 pixels per mm.

@@ -70,10 +70,10 @@ namespace MivaVan.Tests
 
 			Call(f, "GotJob", Tracing("3001", 18m, Ellipse(50, 30, 400)));
 
-			Assert.StartsWith("DBL 18.00\r\n25.00\r\n", (string)Sql("select Shape from TrayShape where TrayName = '3001'"));
+			Assert.StartsWith("DBL 18.00\r\n15.00\r\n", (string)Sql("select Shape from TrayShape where TrayName = '3001'"));
 			Assert.Equal("JOB=3001", Sql("select OrigShape from TrayShape where TrayName = '3001'"));
 			Assert.Equal("ST7|601|3001|1|J", Sql("select StationID || '|' || JobID || '|' || tray || '|' || userID || '|' || RecordType from StationLog"));
-			Assert.Equal(50.0, Convert.ToDouble(Sql("select frame_shape_ED from jobs where jobid = 601")), 1);
+			Assert.Equal("50|30|50", Sql("select cast(round(frame_shape_A) as int) || '|' || cast(round(frame_shape_B) as int) || '|' || cast(round(frame_shape_ED) as int) from jobs where jobid = 601"));
 		}
 	}
 }

@@ -159,13 +159,16 @@ namespace MivaVan.Tests
 			return Get<LensViewSimple>(f, "lensViewSimple1");
 		}
 
-		/// <summary>Radii in mm of an ellipse a wide and b high, n points counter-clockwise from 3 o'clock.</summary>
+		/// <summary>
+		/// Radii in mm of an ellipse a wide and b high as the tracer sends them: n points counter-clockwise
+		/// from 12 o'clock.
+		/// </summary>
 		protected static double[] Ellipse(double a, double b, int n)
 		{
 			return Enumerable.Range(0, n).Select(i =>
 			{
 				double t = 2 * Math.PI * i / n;
-				return 1 / Math.Sqrt(Math.Pow(Math.Cos(t) / (a / 2), 2) + Math.Pow(Math.Sin(t) / (b / 2), 2));
+				return 1 / Math.Sqrt(Math.Pow(Math.Sin(t) / (a / 2), 2) + Math.Pow(Math.Cos(t) / (b / 2), 2));
 			}).ToArray();
 		}
 

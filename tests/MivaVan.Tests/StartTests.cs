@@ -63,9 +63,9 @@ namespace MivaVan.Tests
 			pt[10] += 3;
 			string text = Text(pt);
 
-			// A left shape is mirrored left-right: point i comes from point N/2 - i.
+			// A left shape is mirrored left-right: point i comes from point N - i.
 			double[] flipped = Shape.ShapeToDouble(Shape.ShapeFlipSideLeft(text));
-			Assert.Equal(pt[10], flipped[190], 2);
+			Assert.Equal(pt[10], flipped[390], 2);
 			Assert.Equal(text, Shape.ShapeFlipSideLeft(Shape.ShapeFlipSideLeft(text)));
 			Assert.Equal("", Shape.ShapeFlipSideLeft(""));
 

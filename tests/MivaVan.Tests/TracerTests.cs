@@ -26,11 +26,11 @@ namespace MivaVan.Tests
 			Assert.Equal(17.5m, job.Right.Tracer.DistanceBetweenLenses);
 			string[] radii = job.Right.Tracer.Shape.Split(new[] { "\r\n" }, StringSplitOptions.None);
 			Assert.Equal(400, radii.Length);
-			Assert.Equal("25.00", radii[0]);
-			Assert.Equal("15.00", radii[100]);
+			Assert.Equal("15.00", radii[0]);
+			Assert.Equal("25.00", radii[100]);
 			Assert.Equal(400, job.Right.Tracer.ZData.Split('\n').Length);
 			Assert.Equal("", job.Left.Tracer.Shape);
-			Assert.Contains("TRCFMT=1;400;E;R;F\r\nR=2500;", job.OMA.OMAOriginalData);
+			Assert.Contains("TRCFMT=1;400;E;R;F\r\nR=1500;", job.OMA.OMAOriginalData);
 			Assert.Equal(new[] { "REQ=INI: ACK", "ANS=INI", "ACK" }, Enumerable.Range(0, 3).Select(i => tracer.StandardOutput.ReadLine()));
 		}
 
@@ -47,16 +47,18 @@ namespace MivaVan.Tests
 			Assert.StartsWith("e.lens Tracer - Running", tray.Text);
 			PumpUntil(() => View(f).jobnum == "1001");
 			Assert.False(View(f).blocked);
+			Assert.Equal(50, View(f).A, 1);
+			Assert.Equal(30, View(f).B, 1);
 
-			// A left-only tracing reaches the view mirrored: its bump at 3 o'clock ends up at 9 o'clock.
+			// A left-only tracing is shown as a right lens: its bump at 9 o'clock (nasal) ends up at 3 o'clock.
 			double[] left = Ellipse(50, 30, 400);
-			for (int i = 0; i < 10; i++)
+			for (int i = 95; i <= 105; i++)
 				left[i] += 4;
 			File.WriteAllText("left.txt", Text(left));
 			tracer.StandardInput.WriteLine("--job 1002 --side L --radii " + Path.Combine(Dir, "left.txt"));
 			PumpUntil(() => View(f).jobnum == "1002");
-			double[] shown = Host.ShapeToDouble(Get<string>(f, "ShapeForCalibration"));
-			Assert.InRange(Array.IndexOf(shown, shown.Max()), 191, 200);
+			Assert.Equal(29, View(f).pt[0], 2);
+			Assert.Equal(25, View(f).pt[View(f).pt.Length / 2], 2);
 
 			// Without a JOB record the job number is the time: yyyyMMddHHmmss.
 			tracer.StandardInput.WriteLine("--box 40 40");

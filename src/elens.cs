@@ -1305,19 +1305,32 @@ namespace MivaVan
 			System.IO.Directory.SetCurrentDirectory(Application.StartupPath);
 		}
 
+		/// <summary>The values chosen under Advanced Config, as ElensConfig.xml in the working directory holds them.</summary>
+		public class ElensConfig
+		{
+			public int dpi = 600;
+			public double MinED = 9.0;
+			public int TracingPoints = 512;
+			public bool UseSmoothing = true;
+		}
+
+		const string ElensConfigPath = "ElensConfig.xml";
+
 		private void LoadElensConfig()
 		{
-			// These values are fixed at startup and on every call to this method. Xremoval and
-			// yremoval end up 0, so only calibvalue shifts the points.
-			dpi = Int32.Parse("600");
-			MinED = Double.Parse("9.0", System.Globalization.CultureInfo.InvariantCulture);
-			TracingPoints = Int32.Parse("512");
-			UseSmoothing = Convert.ToBoolean(1);
+			// The saved values, or 600 dpi, 9 mm, 512 points and smoothing when ElensConfig.xml is absent
+			// or unreadable. Xremoval and yremoval end up 0, so only calibvalue shifts the points.
+			ElensConfig c = Configuration.ReadXml<ElensConfig>(ElensConfigPath);
+			dpi = c.dpi;
+			MinED = c.MinED;
+			TracingPoints = c.TracingPoints;
+			UseSmoothing = c.UseSmoothing;
 			xremoval = yremoval = 0;
 		}
 
 		private void SaveElensConfig()
 		{
+			Configuration.WriteXml(ElensConfigPath, new ElensConfig { dpi = dpi, MinED = MinED, TracingPoints = TracingPoints, UseSmoothing = UseSmoothing });
 		}
 
 		private void b_NewProfile_Click(object sender, System.EventArgs e)

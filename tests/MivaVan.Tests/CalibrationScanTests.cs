@@ -63,7 +63,7 @@ namespace MivaVan.Tests
 		}
 
 		[Fact]
-		public void ScanDialogNeedsASideAndShowsItsAdvancedConfig()
+		public void ScanDialogNeedsASide()
 		{
 			List<string> warnings = new List<string>();
 			Answer(d => { if (d is elens) return false; warnings.Add(d.Text); d.Close(); return true; });
@@ -71,13 +71,32 @@ namespace MivaVan.Tests
 			el.b_Continue_Click(null, EventArgs.Empty);
 			PumpUntil(() => warnings.Count == 1);
 			Assert.Equal("Can't continue scanning", warnings[0]);
+		}
 
+		[Fact]
+		public void AdvancedConfigIsKeptForTheNextScan()
+		{
+			elens el = Open(new elens());
 			Call(el, "b_NewProfile_Click", null, EventArgs.Empty);
 			Assert.Equal("600", Get<ComboBox>(el, "cb_DPI").SelectedItem);
 			Assert.Equal("512", Get<ComboBox>(el, "cb_TracingPoints").SelectedItem);
 			Assert.False(Get<Panel>(el, "p_Start").Visible);
+			Get<ComboBox>(el, "cb_DPI").SelectedItem = "700";
+			Get<ComboBox>(el, "cb_TracingPoints").SelectedItem = "400";
+			Get<TextBox>(el, "cb_MinED").Text = "7.00";
+			Get<CheckBox>(el, "cb_UseSmoothing").Checked = false;
 			Call(el, "b_Return_Click", null, EventArgs.Empty);
 			Assert.True(Get<Panel>(el, "p_Start").Visible);
+			// Return moves to the program's folder, where the program itself runs; the test's settings are in Dir.
+			Directory.SetCurrentDirectory(Dir);
+
+			el = Open(new elens());
+			Assert.Equal(new object[] { 700, 7.0, 400, false }, new object[] { elens.dpi, elens.MinED, elens.TracingPoints, elens.UseSmoothing });
+			Call(el, "b_NewProfile_Click", null, EventArgs.Empty);
+			Assert.Equal("700", Get<ComboBox>(el, "cb_DPI").SelectedItem);
+			Assert.Equal("400", Get<ComboBox>(el, "cb_TracingPoints").SelectedItem);
+			Assert.Equal("7.00", Get<TextBox>(el, "cb_MinED").Text);
+			Assert.False(Get<CheckBox>(el, "cb_UseSmoothing").Checked);
 		}
 
 		[Fact]
@@ -95,7 +114,7 @@ namespace MivaVan.Tests
 			List<string> messages = new List<string>();
 			Answer(d => { if (d is elens) return false; messages.Add(d.Text); d.Close(); return true; });
 			elens el = Open(new elens());
-			// Rays start at the minimum ED (9 mm, set by the constructor); the small outline needs less.
+			// Rays start at the minimum ED (9 mm unless saved otherwise); the small outline needs less.
 			elens.MinED = 2;
 			Call(el, "b_Right_Click", null, EventArgs.Empty);
 			try

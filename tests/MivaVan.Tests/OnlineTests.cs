@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -49,13 +50,33 @@ namespace MivaVan.Tests
 		}
 
 		[Fact]
-		public void WrongPasswordGetsTheSitesRefusal()
+		public void WrongPasswordShowsTheSitesRefusalAndNoEndsTheSend()
 		{
-			Form1 f = new Form1();
-			ElensOnline.miriRenWebService ws = new ElensOnline.miriRenWebService { Url = Site() + "/TracingService.asmx" };
-			string shape = (string)Call(f, "EncodeCompressedOption", "25.00\r\n24.00");
-			Assert.Equal("0:Invalid user name or password", ws.SendTracingWithZDataAndOrigShapeCompressed("APP_ID_PLACEHOLDER", "anna", "wrong", "4002", shape, "", ""));
-			Assert.StartsWith("1:", ws.SendTracingWithZDataAndOrigShapeCompressed("APP_ID_PLACEHOLDER", "anna", "s3cret", "4002", shape, "", ""));
+			string site = Site();
+			SaveConfig(c =>
+			{
+				c.TraceStyle = Configuration.MivaVanCfg.TraceStyles.Online;
+				c.OnlineSite = site;
+				c.OnlineSiteFile = "TracingService.asmx";
+				c.OnlineUserName = "anna";
+				c.OnlinePassword = "wrong";
+			});
+			Form1 f = StartProgram();
+			string asked = null;
+			Answer(d =>
+			{
+				if (d.Text != "Can't transmit shape")
+					return false;
+				asked = Get<string>(d, "msgbox_text");
+				d.Controls.OfType<Button>().Single(b => b.Text == "No").PerformClick();
+				return true;
+			});
+
+			Call(f, "GotJob", Tracing("4002", 17.5m, Ellipse(52, 34, 400)));
+
+			Assert.StartsWith("0:Invalid user name or password\r\n", asked);
+			Assert.Empty(Directory.GetDirectories(Path.Combine(Dir, "orders")));
+			Assert.Null(Get<IEDriver>(f, "wb"));
 		}
 	}
 }

@@ -30,6 +30,37 @@ namespace MivaVan.Tests
 		}
 
 		[Fact]
+		public void AboutShowsTheTitle()
+		{
+			Form1 f = StartProgram();
+			string shown = null;
+			Answer(d =>
+			{
+				if (!(d is AboutForm))
+					return false;
+				shown = Get<Label>(d, "l_Title").Text;
+				Get<Button>(d, "b_OK").PerformClick();
+				return true;
+			});
+			Get<NotifyIcon>(f, "notifyIcon1").ContextMenu.MenuItems[3].PerformClick();
+			Assert.Equal(typeof(Form1).Assembly.GetType("MivaVan.Common").GetMethod("GetTitle").Invoke(null, null), shown);
+		}
+
+		[Fact]
+		public void FitInFramePromptGivesTheSavedOffsetOfTheChosenFit()
+		{
+			SaveConfig(c => { c.FitInFramePerfectFit = 0.1m; c.FitInFrameLoose = 0.4m; });
+			FitInFramePrompt p = Open(new FitInFramePrompt(Ellipse(50, 30, 400), 18m));
+			Get<Button>(p, "b_Continue").PerformClick();
+			Assert.Equal(DialogResult.OK, p.DialogResult);
+			Assert.Equal(0.1m, p.GetFitInFrameOffset());
+
+			p = Open(new FitInFramePrompt(Ellipse(50, 30, 400), 18m));
+			Get<Button>(p, "b_Loose").PerformClick();
+			Assert.Equal(0.4m, p.GetFitInFrameOffset());
+		}
+
+		[Fact]
 		public void CommunicationsDialogSavesBothConfigsAndCancelKeepsThem()
 		{
 			Configure("127.0.0.1:5000", c =>

@@ -7,23 +7,25 @@ namespace MivaVan.Tests
 {
 	public class OnlineTests : ProgramTest
 	{
-		string Site()
+		/// <summary>Starts the site's stand-in and saves trace style Online with its address and the given account.</summary>
+		void SaveOnlineSite(string user, string password)
 		{
 			int port = FreePort();
 			Stub("online.py", "--port " + port + " --account anna:s3cret --store " + Path.Combine(Dir, "orders"));
-			return "http://127.0.0.1:" + port;
+			SaveConfig(c =>
+			{
+				c.TraceStyle = Configuration.MivaVanCfg.TraceStyles.Online;
+				c.OnlineSite = "http://127.0.0.1:" + port;
+				c.OnlineSiteFile = "TracingService.asmx";
+				c.OnlineUserName = user;
+				c.OnlinePassword = password;
+			});
 		}
 
 		[Fact]
 		public void OnlineTracingAsksForTheAccountAndIsStoredUnderANewOrder()
 		{
-			string site = Site();
-			SaveConfig(c =>
-			{
-				c.TraceStyle = Configuration.MivaVanCfg.TraceStyles.Online;
-				c.OnlineSite = site;
-				c.OnlineSiteFile = "TracingService.asmx";
-			});
+			SaveOnlineSite("", "");
 			Form1 f = StartProgram();
 			elensCom.Job j = Tracing("4001", 17.5m, Ellipse(52, 34, 400));
 			j.Right.Tracer.ZData = "2.58\r\n2.57";
@@ -52,15 +54,7 @@ namespace MivaVan.Tests
 		[Fact]
 		public void WrongPasswordShowsTheSitesRefusalAndNoEndsTheSend()
 		{
-			string site = Site();
-			SaveConfig(c =>
-			{
-				c.TraceStyle = Configuration.MivaVanCfg.TraceStyles.Online;
-				c.OnlineSite = site;
-				c.OnlineSiteFile = "TracingService.asmx";
-				c.OnlineUserName = "anna";
-				c.OnlinePassword = "wrong";
-			});
+			SaveOnlineSite("anna", "wrong");
 			Form1 f = StartProgram();
 			string asked = null;
 			Answer(d =>

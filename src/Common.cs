@@ -81,6 +81,9 @@ namespace MivaVan
 				//------------------------------------------
 
 				StringFormat format =new StringFormat();
+				// The graphics, the format and the region are released even when measuring fails.
+				try
+				{
 				// The text is laid out inside this 1000 by 1000 box.
 				RectangleF rect = new RectangleF(0, 0, 1000, 1000);
 				CharacterRange [] ranges = {
@@ -97,11 +100,16 @@ namespace MivaVan
 					font,rect, format);
             
 				rect = regions[0].GetBounds(graphics);
-
-				graphics.Dispose();
+				regions[0].Dispose();
 
 				// The width is truncated toward zero, not rounded.
 				return (int)rect.Width;
+				}
+				finally
+				{
+				format.Dispose();
+				graphics.Dispose();
+				}
 			}
 		}
 
@@ -123,25 +131,26 @@ namespace MivaVan
 
 
 		/// <summary>
-		/// Default is returned when the value is absent.
+		/// Default is returned when the value or its group is absent. The group is opened read-only,
+		/// so a user who may not write the machine-wide hive can still read it.
 		/// </summary>
 		public static string LoadRegKey_LocalMachine(string GroupName, string KeyName, string Default)
 		{
 			// チェック
-			RegistryKey Group =VerifyGroup_LocalMachine(GroupName);
-
+			using (RegistryKey Group = Registry.LocalMachine.OpenSubKey(GroupName))
+			{
 			// Preferencesを引っ張ってきます。
-			string Return =(string)Group.GetValue(KeyName, Default);
+			string Return = Group == null ? Default : (string)Group.GetValue(KeyName, Default);
 
 			return Return;
-
+			}
 		}
 
 
 		public static void SaveRegKey_LocalMachine(string GroupName, string KeyName, string Value)
 		{
 			// チェック
-			RegistryKey Group =VerifyGroup_LocalMachine(GroupName);
+			using (RegistryKey Group =VerifyGroup_LocalMachine(GroupName))
 
 			// Preferencesを保存します。
 			Group.SetValue(KeyName, Value);

@@ -279,9 +279,8 @@ namespace MivaVan
 		/// </summary>
 		public void SaveTracing(string szConnection,string trayName , decimal A, decimal B, decimal ED, decimal DBL, string shape, string OrigShape, string zdata)
 		{
-            // Any exception ends the method silently, and tables already written stay written.
-            // Null shape, OrigShape or zdata are stored as empty strings.
-            try
+            // Any exception ends the method and reaches the caller, and tables already written stay
+            // written. Null shape, OrigShape or zdata are stored as empty strings.
             {
                 SqlObj so;
                 string szCmd;
@@ -380,7 +379,6 @@ namespace MivaVan
                     so.close();
                 }
             }
-            catch { }
 		}
 
         private void ElensIt(string jobnum,decimal dbl,string shape,string zdata,Job j)
@@ -450,11 +448,12 @@ namespace MivaVan
 
 				// Lets the view repaint before the external program starts.
 				Application.DoEvents();
+				string ecPath = "";
 				try
 				{
 					IniFile ini = new IniFile("elens.ini");
 					ini.IniWriteValue("main","tracefile",path);
-					string ecPath = Common.LoadRegKey_LocalMachine(@"Software\ElbeTra\elens","Run","");
+					ecPath = Common.LoadRegKey_LocalMachine(@"Software\ElbeTra\elens","Run","");
 					// The stored command line is reused with /NEW swapped for /TRACING.
 					if(ecPath.IndexOf("/NEW")!=-1)
 					{
@@ -463,12 +462,15 @@ namespace MivaVan
 					Process p1 = new Process();
 					// The command line is split at the first space: the program before it, the
 					// rest (leading space included) as arguments. With no space, IndexOf returns
-					// -1, Substring throws, the catch swallows it, and nothing is launched.
+					// -1, Substring throws, and the catch tells that the editor was not started.
 					p1.StartInfo.FileName = ecPath.Substring(0,ecPath.IndexOf(" "));
 					p1.StartInfo.Arguments = ecPath.Substring(ecPath.IndexOf(" "));
 					p1.Start();
 				} 
-				catch{}
+				catch(Exception e)
+				{
+					MessageBox.Show("Can't start the tracing editor \"" + ecPath + "\":\r\n" + e.Message,"Can't start editor",MessageBoxButtons.OK,MessageBoxIcon.Error);
+				}
 			}
 			else if(cfg1.TraceStyle == Configuration.MivaVanCfg.TraceStyles.Direct)
 			{
@@ -516,7 +518,12 @@ namespace MivaVan
 					lensViewSimple1.Invalidate();
 					lensViewSimple1.Update();
 
-					string szConnection = "server=sql-server.example;uid=sa;pwd=DB_PASSWORD_PLACEHOLDER;Integrated Security=false;Enlist=false;database=TracerJobs";
+					// The database login is the TracerJobs connection string of MivaVan.exe.config.
+					string szConnection = System.Configuration.ConfigurationManager.ConnectionStrings["TracerJobs"].ConnectionString;
+					// A failed statement ends the save with a message; the station is logged only
+					// after the tracing was saved.
+					try
+					{
 					// The stored shape gets a leading line such as "DBL 18.00". A, B and ED are
 					// read from the view, which was given the rotated points.
 					SaveTracing(szConnection,jobnum,(decimal)lensViewSimple1.A, (decimal)lensViewSimple1.B, (decimal)lensViewSimple1.ED , dbl , "DBL " + dbl.ToString("F2") + "\r\n" + shape, j == null ? "" : j.OMA.OMAOriginalData, zdata);
@@ -528,6 +535,11 @@ namespace MivaVan
 					if(so.myScalar!=null)
 						RecordStation(szConnection,cfg1.DirectStationID,"1",so.myScalar.ToString(),jobnum);
 					so.close();
+					}
+					catch(Exception e)
+					{
+						MessageBox.Show(e.Message,"Can't save shape",MessageBoxButtons.OK,MessageBoxIcon.Error);
+					}
                 }
                 return;
 			}
@@ -572,17 +584,27 @@ namespace MivaVan
 					ws.Url = cfg1.OnlineSite + "/" + cfg1.OnlineSiteFile;
 					// Sends the view's exported shape, not the raw tracing. Each payload is
 					// gzipped and Base64-encoded.
-					string result = ws.SendTracingWithZDataAndOrigShapeCompressed("APP_ID_PLACEHOLDER", cfg1.OnlineUserName, cfg1.OnlinePassword, jobnum,
+					// An unreachable site or a fault becomes the result, so the user is asked
+					// whether to try again.
+					string result;
+					try
+					{
+					result = ws.SendTracingWithZDataAndOrigShapeCompressed("APP_ID_PLACEHOLDER", cfg1.OnlineUserName, cfg1.OnlinePassword, jobnum,
 						EncodeCompressedOption(lensViewSimple1.ExportShape()),
 						EncodeCompressedOption(zdata),
 						EncodeCompressedOption(j == null ? "" : j.OMA.OMAOriginalData));
+					}
+					catch(Exception e)
+					{
+						result = e.Message;
+					}
 					// A first field of "1" means accepted. A third field, when present, is passed
 					// to the page as OnlineOrderID.
 					string[] ss = result.Split(new char[]{':'});
 					ws.Dispose();
 					ws = null;
 
-					if(ss.Length == 0)
+					if(ss[0].Length == 0)
 					{
 						if(MessageBox.Show("No response from web service.\r\nDo you wish to try again?\r\nAnswer \"No\" if unsure.","Can't transmit shape",MessageBoxButtons.YesNo,MessageBoxIcon.Question)!=DialogResult.Yes)
 							break;

@@ -82,9 +82,8 @@ namespace MivaVan {
             ConnectMe(szConnection, sqlStmt, parms, mode, MappingName);
         }
         /// <summary>
-        /// Every exception is swallowed here. A failed statement leaves the defaults in place:
-        /// iIdentity stays -1, myScalar and myReader stay null, and myDataSet is null or partly
-        /// filled. Callers can see a failure only through these fields.
+        /// A failed statement releases the connection and its exception reaches the caller, so no
+        /// default or partly filled result is taken for a valid one.
         /// </summary>
         private void ConnectMe(String szConnection, String sqlStmt, SqlParameter[] parms, Int32 mode, String MappingName) {
             try {
@@ -120,7 +119,10 @@ namespace MivaVan {
 						executeScalarParam(sqlStmt, parms);
                         break;
                 }
-            }catch {}
+            }catch {
+                close();
+                throw;
+            }
         }
         //just make sure db connection is closed
         public void Dispose() {
@@ -188,17 +190,18 @@ namespace MivaVan {
 			cmd=new SqlCommand(sqlStmt, con);
             cmd.CommandTimeout = cmdTimeout;
             if (parms != null) cmd.Parameters.AddRange(parms);
+            // The identity is selected in the statement's own batch with scope_identity(): @@identity
+            // would give the key of a row that a trigger inserted. A failure to read it leaves
+            // iIdentity at -1.
+            if (GrabIdentity) cmd.CommandText += ";select scope_identity()";
             con.Open();
-			cmd.ExecuteNonQuery();
-            // @@identity is read on the same open connection because its value is scoped to the
-            // session. Any failure leaves iIdentity at -1.
-            if (GrabIdentity){
+            if (!GrabIdentity)
+                cmd.ExecuteNonQuery();
+            else {
+                myReader=cmd.ExecuteReader();
                 try{
-                    cmd = new SqlCommand("select @@identity", con);
-                    myReader=cmd.ExecuteReader();
                     myReader.Read();                    
                     iIdentity=Convert.ToInt32(myReader[0].ToString());                                      
-                    myReader = null;
                 }catch {}
             }
             // close also clears myScalar and myDataSet, which this mode never sets.

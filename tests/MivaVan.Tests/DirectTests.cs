@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
@@ -27,8 +28,8 @@ namespace MivaVan.Tests
 
 	public class DirectTests : ProgramTest, IClassFixture<SqlServerStandIn>
 	{
-		// The connection string of Form1.ElensIt.
-		const string Db = "server=sql-server.example;uid=sa;pwd=DB_PASSWORD_PLACEHOLDER;Integrated Security=false;Enlist=false;database=TracerJobs";
+		// The connection string of Form1.ElensIt, from the program's App.config.
+		static readonly string Db = ConfigurationManager.ConnectionStrings["TracerJobs"].ConnectionString;
 
 		static object Sql(string statement)
 		{
@@ -74,6 +75,31 @@ namespace MivaVan.Tests
 			Assert.Equal("JOB=3001", Sql("select OrigShape from TrayShape where TrayName = '3001'"));
 			Assert.Equal("ST7|601|3001|1|J", Sql("select StationID || '|' || JobID || '|' || tray || '|' || userID || '|' || RecordType from StationLog"));
 			Assert.Equal("50|30|50", Sql("select cast(round(frame_shape_A) as int) || '|' || cast(round(frame_shape_B) as int) || '|' || cast(round(frame_shape_ED) as int) from jobs where jobid = 601"));
+		}
+
+		[Fact]
+		public void AFailedWriteIsShownAndLogsNoStation()
+		{
+			Sql("insert into tray (recordnumber, recordtype, bactive, trayname) values (701, 'J', 1, '3101')");
+			Sql("insert into jobs (jobid) values (701)");
+			SaveConfig(c => { c.TraceStyle = Configuration.MivaVanCfg.TraceStyles.Direct; c.DirectStationID = "ST8"; });
+			Form1 f = StartProgram();
+			string shown = null;
+			Answer(d => { if (d.Text != "Can't save shape") return false; shown = Get<string>(d, "msgbox_text"); d.Close(); return true; });
+
+			// The z data can't be written: its table is missing.
+			Sql("alter table TrayZData rename to TrayZData_");
+			try
+			{
+				Call(f, "GotJob", Tracing("3101", 18m, Ellipse(50, 30, 400)));
+			}
+			finally
+			{
+				Sql("alter table TrayZData_ rename to TrayZData");
+			}
+
+			Assert.Contains("TrayZData", shown);
+			Assert.Equal(0L, Sql("select count(*) from StationLog where StationID = 'ST8'"));
 		}
 	}
 }

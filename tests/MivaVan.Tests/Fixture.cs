@@ -32,6 +32,8 @@ namespace MivaVan.Tests
 			Directory.CreateDirectory(Dir);
 			oldDir = Directory.GetCurrentDirectory();
 			Directory.SetCurrentDirectory(Dir);
+			// Trace style Envoy_WTracer (the default) says so when no tracing editor is registered.
+			Answer(d => { if (d.Text != "Can't start editor") return false; d.Close(); return true; });
 		}
 
 		public virtual void Dispose()

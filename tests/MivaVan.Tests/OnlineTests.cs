@@ -72,5 +72,27 @@ namespace MivaVan.Tests
 			Assert.Empty(Directory.GetDirectories(Path.Combine(Dir, "orders")));
 			Assert.Null(Get<IEDriver>(f, "wb"));
 		}
+
+		[Fact]
+		public void UnreachableSiteAsksToTryAgain()
+		{
+			SaveOnlineSite("anna", "s3cret");
+			SaveConfig(c => c.OnlineSite = "http://127.0.0.1:" + FreePort());
+			Form1 f = StartProgram();
+			int asked = 0;
+			Answer(d =>
+			{
+				if (d.Text != "Can't transmit shape")
+					return false;
+				string answer = ++asked == 1 ? "Yes" : "No";
+				d.Controls.OfType<Button>().Single(b => b.Text == answer).PerformClick();
+				return true;
+			});
+
+			Call(f, "GotJob", Tracing("4003", 17.5m, Ellipse(52, 34, 400)));
+
+			Assert.Equal(2, asked);
+			Assert.Null(Get<IEDriver>(f, "wb"));
+		}
 	}
 }

@@ -16,7 +16,7 @@ namespace MivaVan {
  Description("Set true to display a horizontal calibration grid."), 
  Browsable(true), 
  Bindable(false), 
- DefaultValue(true)]
+ DefaultValue(false)]
         public bool UseHorizontal {
             get { return horizontal; }
             // Update after Invalidate repaints at once instead of waiting for the message queue.
@@ -36,21 +36,27 @@ namespace MivaVan {
         /// Measures the drawn glyph extent of the text, not the padded box MeasureString returns,
         /// so labels can be centred on their marks. A throwaway control supplies the Graphics. The
         /// layout box limits measurement to 1000 x 1000 pixels, the result is truncated to whole
-        /// pixels, and a null text throws at text.Length.
+        /// pixels, and a null text throws at text.Length. The control, graphics, format and region
+        /// are released even when measuring fails.
         /// </summary>
         public int MeasureDisplayStringWidth (string text, Font font) {
             Control c = new Control ();
             Graphics g = c.CreateGraphics ();
             StringFormat f = new StringFormat ();
+            try {
             RectangleF r = new RectangleF (0, 0, 1000, 1000);
             CharacterRange[] ranges = { new CharacterRange (0, text.Length) };
             Region[] rgs = new Region[1];
             f.SetMeasurableCharacterRanges (ranges);
             rgs = g.MeasureCharacterRanges (text, font, r, f);
             r = rgs[0].GetBounds (g);
+            rgs[0].Dispose ();
+            return (int)r.Width;
+            } finally {
+            f.Dispose ();
             c.Dispose ();
             g.Dispose ();
-            return (int)r.Width;
+            }
         }
 
         protected override void OnPaint (PaintEventArgs e) {
@@ -58,57 +64,61 @@ namespace MivaVan {
             // spacing reads exactly.
             e.Graphics.SmoothingMode = SmoothingMode.None;
             e.Graphics.Clear (this.BackColor);
+            // One pen and one brush serve every line and label of this paint, and are released at
+            // its end.
+            Pen pen = new Pen (ForeColor, 1);
+            SolidBrush brush = new SolidBrush (ForeColor);
             // The mark positions are the centre minus 100, the centre, and the centre plus 100.
             // For example, a Width of 300 puts the marks at x = 50, 150 and 250.
             if (horizontal) {
                 // The ruler line sits half a font height above centre, and ticks hang down one
                 // font height from it. Font.Height / 2 uses integer division, so a height of 13
                 // gives 6.
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 - 100, Height / 2 - Font.Height / 2,
                                     Width / 2 + 100, Height / 2 - Font.Height / 2);
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 - 100, Height / 2 - Font.Height / 2,
                                     Width / 2 - 100, Height / 2 + Font.Height / 2);
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 + 100, Height / 2 - Font.Height / 2,
                                     Width / 2 + 100, Height / 2 + Font.Height / 2);
-                e.Graphics.DrawLine (new Pen (ForeColor,1 ),
+                e.Graphics.DrawLine (pen,
                                     Width / 2, Height / 2 - Font.Height / 2,
                                     Width / 2, Height / 2 + Font.Height / 2);
                 // Labels start just below the ticks, shifted left by half their own width to sit
                 // centred on each mark.
                 e.Graphics.DrawString ("0", Font,
-                                       new SolidBrush (ForeColor),
+                                       brush,
                                        Width / 2 - 100 - MeasureDisplayStringWidth ("0", Font) / 2,
                                        Height / 2 + Font.Height / 2);
                 e.Graphics.DrawString ("100", Font,
-                                       new SolidBrush (ForeColor),
+                                       brush,
                                        Width / 2 -  MeasureDisplayStringWidth ("100", Font) / 2,
                                        Height / 2 + Font.Height / 2);
                 e.Graphics.DrawString ("200", Font,
-                                       new SolidBrush (ForeColor),
+                                       brush,
                                        Width / 2 + 100 - MeasureDisplayStringWidth ("200", Font) / 2,
                                        Height / 2 + Font.Height / 2);
             } else {
                 // The spine is offset by half the width of "100" so the ticks, which are one "100"
                 // wide, are centred horizontally.
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 - MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2 - 100,
                                     Width / 2 - MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2 + 100);
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 - MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2 - 100,
                                     Width / 2 + MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2 - 100);
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 - MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2,
                                     Width / 2 + MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2);
-                e.Graphics.DrawLine (new Pen (ForeColor, 1),
+                e.Graphics.DrawLine (pen,
                                     Width / 2 - MeasureDisplayStringWidth ("100", Font) / 2,
                                     Height / 2 + 100 ,
                                     Width / 2 + MeasureDisplayStringWidth ("100", Font) / 2,
@@ -117,18 +127,20 @@ namespace MivaVan {
                 // they line up in one column. The half font height raises each label to centre it
                 // on its tick.
                 e.Graphics.DrawString ("0", Font,
-                                       new SolidBrush (ForeColor),
+                                       brush,
                                        Width / 2 + MeasureDisplayStringWidth ("100", Font) / 2,
                                        Height / 2 - 100 - Font.Height / 2 );
                 e.Graphics.DrawString ("100", Font,
-                                       new SolidBrush (ForeColor),
+                                       brush,
                                        Width / 2 + MeasureDisplayStringWidth ("100", Font) / 2,
                                        Height / 2  - Font.Height / 2);
                 e.Graphics.DrawString ("200", Font,
-                                       new SolidBrush (ForeColor),
+                                       brush,
                                        Width / 2 + MeasureDisplayStringWidth ("100", Font) / 2,
                                        Height / 2 + 100 - Font.Height / 2);
             }
+            pen.Dispose ();
+            brush.Dispose ();
         }
 
         // Clean up any resources being used.

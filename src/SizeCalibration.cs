@@ -37,11 +37,12 @@ namespace MivaVan
 			// see if it exists
 			if( File.Exists( ConfigPath ) )
 			{
+				XmlTextReader xmlReader = null;
 				// try to load it from the xml file
 				try
 				{
 					XmlSerializer serializer = new XmlSerializer( typeof( TracerSizeCalibration ) );
-					XmlTextReader xmlReader = new XmlTextReader( ConfigPath );
+					xmlReader = new XmlTextReader( ConfigPath );
 					xmlReader.XmlResolver = null;
 					NewTSC = ( TracerSizeCalibration )serializer.Deserialize( xmlReader );
 
@@ -53,6 +54,12 @@ namespace MivaVan
 					// the dialog.
 					NewTSC = new TracerSizeCalibration();
 					NewTSC.OffsetEachRadianBy = 0f;
+				}
+				finally
+				{
+					// The file is closed after a failed read too, so Save can replace it.
+					if( xmlReader != null )
+						xmlReader.Close();
 				}
 			}
 			else
@@ -238,9 +245,10 @@ namespace MivaVan
             }
 
 
-            // Converts back to thousandths, truncating toward zero; one 0.01 step moves the slider
-            // by 10.
-            tb_Calibration.Value = (int)(OldCalibration * 1000);
+            // Converts back to thousandths, rounded to the nearest, so the 0.01 steps' rounding errors
+            // don't lose one; one 0.01 step moves the slider by 10. An offset beyond the slider's
+            // range stops at its end.
+            tb_Calibration.Value = Math.Max(tb_Calibration.Minimum, Math.Min(tb_Calibration.Maximum, (int)Math.Round(OldCalibration * 1000)));
             tb_Calibration_Scroll(null, null);
 
             System.Windows.Forms.MessageBox.Show("Auto calibration complete, please do not forget to press Save to save the new settings.", "Auto Calib Complete", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);

@@ -41,12 +41,13 @@ namespace MivaVan.Tests
 			Get<Button>(s, "b_Save").PerformClick();
 
 			string asked = null;
+			double typed = 2 * Math.PI * 20.2;
 			Answer(d =>
 			{
 				if (d is elensCom.Prompt p)
 				{
 					asked = p.GetResult();
-					Get<TextBox>(p, "tb_Value").Text = (2 * Math.PI * 20.2).ToString("F2");
+					Get<TextBox>(p, "tb_Value").Text = typed.ToString("F2");
 					Get<Button>(p, "b_OK").PerformClick();
 				}
 				else if (d.Text == "Auto Calib Complete")
@@ -60,6 +61,11 @@ namespace MivaVan.Tests
 
 			Assert.Equal(2 * Math.PI * 20.5, double.Parse(asked), 1);
 			Assert.InRange(Get<TrackBar>(s, "tb_Calibration").Value, 190, 210);
+
+			// A size more than 1 mm a radius away stops the slider at its end.
+			typed = 2 * Math.PI * 22;
+			Get<Button>(s, "b_Auto").PerformClick();
+			Assert.Equal(1000, Get<TrackBar>(s, "tb_Calibration").Value);
 		}
 
 		[Fact]
@@ -150,6 +156,9 @@ namespace MivaVan.Tests
 			Get<TextBox>(d, "tb_Vertical").Text = "50";
 			Get<Button>(d, "b_Save").PerformClick();
 			Assert.InRange(DrawnWidth(v), 199, 203);
+
+			// A horizontal ruler set in the designer is written into the form's code (false is the default).
+			Assert.True(System.ComponentModel.TypeDescriptor.GetProperties(typeof(CalibControl))["UseHorizontal"].ShouldSerializeValue(new CalibControl(true)));
 		}
 
 		static int DrawnWidth(Control c)

@@ -105,9 +105,9 @@ public class TwainMan : NativeWindow, IDisposable
 		if( p==0 & bmi.biBitCount <= 8 ) 
 			p = 1 << bmi.biBitCount;
 		// Pixel data follows the header and palette, for example 40 + 1024 = 1064 bytes past the
-		// start.
-		p = p * 4 + bmi.biSize + (int) (IntPtr) bmpptr;
-		return (IntPtr) p;
+		// start. The address is added in 64 bits, so a DIB above 2 GB is found too.
+		p = p * 4 + bmi.biSize;
+		return new IntPtr(bmpptr.ToInt64() + p);
 	}
 	
 	protected virtual void onImageScanned(ImageScannedEventArgs e) 
@@ -167,7 +167,7 @@ public class TwainMan : NativeWindow, IDisposable
 							// generate a .NET Image from it                 
 							Gdip.GdipCreateBitmapFromGdiDib(bmpmem, df, ref GdiBmp);
 							// copy the image
-							if(bmpstart != System.IntPtr.Zero)
+							if(GdiBmp != System.IntPtr.Zero)
 							{
 							    System.Type t = typeof(Bitmap);
 								Bitmap bit;
@@ -175,7 +175,11 @@ public class TwainMan : NativeWindow, IDisposable
 								// bitmap, and handlers receive a clone of it.
 								bit = (Bitmap) t.InvokeMember("FromGDIplus", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.InvokeMethod, null, null, new Object[] {GdiBmp});
 								onImageScanned(new ImageScannedEventArgs((Bitmap)bit.Clone()));
+								bit.Dispose();
 							}
+							// The DIB is ours to release once its page is handed on.
+							GlobalUnlock(bmpstart);
+							GlobalFree(bmpstart);
 						}
 						break;
 				}
@@ -189,6 +193,8 @@ public class TwainMan : NativeWindow, IDisposable
 	internal static extern IntPtr GlobalLock(IntPtr handle);
 	[DllImport("kernel32.dll", EntryPoint = "GlobalFree", ExactSpelling = true)]
 	internal static extern IntPtr GlobalFree(IntPtr handle);
+	[DllImport("kernel32.dll", EntryPoint = "GlobalUnlock", ExactSpelling = true)]
+	internal static extern bool GlobalUnlock(IntPtr handle);
 	
 	
 	#region IDisposable Members
@@ -206,8 +212,9 @@ public class TwainMan : NativeWindow, IDisposable
 		{
 		}
 		// With tw null, WndProc skips TWAIN handling, and Select and Scan must no longer be
-		// called.
+		// called. The message window is destroyed.
 		tw = null;
+		DestroyHandle();
 	}
 	
 	#endregion

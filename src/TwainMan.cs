@@ -24,6 +24,9 @@ namespace MivaVan
         [DllImport("kernel32.dll", ExactSpelling = true)]
         internal static extern IntPtr GlobalFree(IntPtr handle);
 
+        [DllImport("kernel32.dll", ExactSpelling = true)]
+        internal static extern bool GlobalUnlock(IntPtr handle);
+
         /*************************Events*****************/
         public event ImageScannedEventHandler ImageScanned;
         /*************************End Event**************/
@@ -93,9 +96,10 @@ namespace MivaVan
             }
             // The pixel bits follow the header and a palette of 4-byte entries. For 8 bpp with
             // biClrUsed 0 there are 256 entries (1024 bytes); with a 40-byte header the pixels
-            // start at bmpptr + 1064.
-            p = (p * 4) +bmi.biSize +(int)((IntPtr)bmpptr); //bmi.biSize is the size of our header
-            return (IntPtr)p;
+            // start at bmpptr + 1064. The address is added in 64 bits, so a DIB above 2 GB is
+            // found too.
+            p = (p * 4) +bmi.biSize; //bmi.biSize is the size of our header
+            return new IntPtr(bmpptr.ToInt64() + p);
         }
         /// <summary>
         /// This is raised synchronously inside WndProc, so handlers run on the thread that owns the
@@ -138,7 +142,8 @@ namespace MivaVan
                             {
                                 // All pages are collected before the source is closed. Each entry
                                 // is a global memory handle holding one DIB, which is locked to
-                                // get its header pointer.
+                                // get its header pointer, and unlocked and freed once its page
+                                // has been handed on.
                                 ArrayList pics = tw.TransferPictures();
                                 tw.CloseSrc();
                                 IntPtr hbitmap;
@@ -156,7 +161,7 @@ namespace MivaVan
                                     
                                     Gdip.GdipCreateBitmapFromGdiDib(bmpptr, pixptr, ref img);
                                     
-                                    if (hbitmap != IntPtr.Zero)
+                                    if (img != IntPtr.Zero)
                                     { //well, we got the picture
                                         // FromGDIplus is not public on Bitmap, so reflection is
                                         // used to wrap the native GDI+ image.
@@ -166,7 +171,10 @@ namespace MivaVan
                                         
                                         //clone the image (get a bitmap .NET can understand)
                                        onImageScanned(new ImageScannedEventArgs(bitmap.Clone() as Bitmap));
+                                        bitmap.Dispose();
                                     }
+                                    GlobalUnlock(hbitmap);
+                                    GlobalFree(hbitmap);
                                 }
                                 //we're finished scanning (one or more transfers)
                                 break;
@@ -180,7 +188,7 @@ namespace MivaVan
         public void Dispose()
         {
             // Errors from closing the source are ignored so disposal always completes. Clearing tw
-            // stops WndProc from forwarding messages.
+            // stops WndProc from forwarding messages, and the message window is destroyed.
             try
             {
                
@@ -188,6 +196,7 @@ namespace MivaVan
             }
             catch{}
             tw = null;
+            DestroyHandle();
         }
 
     }

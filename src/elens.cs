@@ -558,8 +558,8 @@ namespace MivaVan
 
 				if (ScannerType == 1)
 				{
-					// Both scanner types trim the same dpi-proportional amount. The whole scan is
-					// then drawn scaled into the smaller bitmap, not cropped.
+					// Both scanner types trim the same dpi-proportional amount, half of it from
+					// each edge. The scan is copied at its own scale, so a pixel stays 1/dpi inch.
 					reduceheight = (int)(0.3165354330708661 * dpi);
 				}
 				else if (ScannerType == 2)
@@ -572,7 +572,8 @@ namespace MivaVan
 				g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 				g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 				g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
-				g.DrawImage(imScan, new Rectangle(0, 0, newscan.Width, newscan.Height), 0, 0, imScan.Width, imScan.Height, GraphicsUnit.Pixel);
+				g.DrawImage(imScan, new Rectangle(0, 0, newscan.Width, newscan.Height), reduceheight / 2, reduceheight / 2, newscan.Width, newscan.Height, GraphicsUnit.Pixel);
+				g.Dispose();
 
 				if (BlueMode == 1) 
 				{ 
@@ -674,6 +675,12 @@ namespace MivaVan
 											newdety = CenterY - Common.MyCos(lasti,ptb.Length * lastj) * lastdept;
 										} while (((int)newdetx == (int)lastdetx) && ((int)newdety == (int)lastdety));
 									
+										// A step past the image's edge ends the check: the pixel doesn't pass.
+										if ((newdetx < 0) || (newdety < 0) || (newdetx >= newscan.Width) || (newdety >= newscan.Height))
+										{
+											pass = false;
+											break;
+										}
 										c = bb.GetPixel((int)newdetx, (int)newdety);
 									
 										c = FixBlue(c);
@@ -704,7 +711,8 @@ namespace MivaVan
 					{
 						if(i!=0)
 						{
-							dist = Math.Sqrt(Math.Pow(pta[i-1].X,2) + Math.Pow(pta[i-1].Y,2));
+							// Takes the radius of the previous ray of this pass, four places back.
+							dist = Math.Sqrt(Math.Pow(pta[i-4].X,2) + Math.Pow(pta[i-4].Y,2));
 							found=true;
 						}
 					}
@@ -805,7 +813,7 @@ namespace MivaVan
 
 						if((currx > 0) && (curry > 0))
 						{
-							if((currx <= Math.Abs(newscan.Width)) && (curry <= Math.Abs(newscan.Height)))
+							if((currx < Math.Abs(newscan.Width)) && (curry < Math.Abs(newscan.Height)))
 							{
 								Color c;
 								c = bb.GetPixel((int)currx, (int)curry);
@@ -830,6 +838,11 @@ namespace MivaVan
 												newdety = CenterY - Common.MyCos(lasti,ptb.Length * lastj) * lastdept;
 											} while (((int)newdetx == (int)lastdetx) && ((int)newdety == (int)lastdety));
 										
+											if ((newdetx < 0) || (newdety < 0) || (newdetx >= newscan.Width) || (newdety >= newscan.Height))
+											{
+												pass = false;
+												break;
+											}
 											c = bb.GetPixel((int)newdetx, (int)newdety);
 										
 											c = FixBlue(c);
@@ -858,8 +871,9 @@ namespace MivaVan
 					if((!found) && (i > 0))
 					{
 						// Falls back to the previous ray's radius, converting its millimetre value
-						// back to pixels.
+						// back to pixels, and counts it as an error.
 						dist = previewpt[i-1] / 25.4 * dpi;
+						ErrorCount++;
 					}
 					else if(!found)
 					{
@@ -899,6 +913,11 @@ namespace MivaVan
 													newdety = CenterY - Common.MyCos(newi,ptb.Length * newj) * lastdept;
 												} while (((int)newdetx == (int)lastdetx) && ((int)newdety == (int)lastdety));
 											
+												if ((newdetx < 0) || (newdety < 0) || (newdetx >= newscan.Width) || (newdety >= newscan.Height))
+												{
+													pass = false;
+													break;
+												}
 												c = bb.GetPixel((int)newdetx, (int)newdety);
 											
 												c = FixBlue(c);
@@ -968,6 +987,11 @@ namespace MivaVan
 														newdety = CenterY - Common.MyCos(newi,ptb.Length * newj) * lastdept;
 													} while (((int)newdetx == (int)lastdetx) && ((int)newdety == (int)lastdety));
 												
+													if ((newdetx < 0) || (newdety < 0) || (newdetx >= newscan.Width) || (newdety >= newscan.Height))
+													{
+														pass = false;
+														break;
+													}
 													c = bb.GetPixel((int)newdetx, (int)newdety);
 												
 													c = FixBlue(c);
@@ -1368,7 +1392,8 @@ namespace MivaVan
 
 		private void b_Return_Click(object sender, System.EventArgs e)
 		{
-			MinED			= Double.Parse(cb_MinED.Text);
+			// A minimum ED that isn't a number keeps the one before.
+			MinED			= Double.TryParse(cb_MinED.Text, out double minED) ? minED : MinED;
 			dpi				= int.Parse(cb_DPI.SelectedItem.ToString());
 			TracingPoints	= int.Parse(cb_TracingPoints.SelectedItem.ToString());
 			UseSmoothing	= cb_UseSmoothing.Checked;

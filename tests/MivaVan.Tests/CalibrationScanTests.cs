@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
 
@@ -105,19 +107,30 @@ namespace MivaVan.Tests
 			Assert.False(Get<CheckBox>(el, "cb_UseSmoothing").Checked);
 		}
 
-		[Fact]
-		public void ScanOfABlueOutlineGivesItsShape()
+		/// <summary>
+		/// A 3.5 inch scan at 600 dpi of a blue circle 7 mm across, changed by more. (libgdiplus can't
+		/// test points against a larger shape at the 1/200 mm the sizing pass works in: it aborts the
+		/// process.)
+		/// </summary>
+		static Bitmap ScanOfACircle(Action<Graphics> more = null)
 		{
-			// A 3.5 inch scan at 600 dpi of a blue circle 7 mm across. (libgdiplus can't test points
-			// against a larger shape at the 1/200 mm the sizing pass works in: it aborts the process.)
 			Bitmap scan = new Bitmap(2100, 2100, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 			using (Graphics g = Graphics.FromImage(scan))
 			{
 				g.Clear(Color.White);
 				float d = 7 / 25.4f * 600;
 				g.DrawEllipse(new Pen(Color.Blue, 6), 1050 - d / 2, 1050 - d / 2, d, d);
+				more?.Invoke(g);
 			}
-			List<string> messages = new List<string>();
+			return scan;
+		}
+
+		/// <summary>
+		/// Scans a right side as the scan dialog does; the titles of the messages it shows go to
+		/// messages.
+		/// </summary>
+		elens Scan(Bitmap scan, List<string> messages)
+		{
 			Answer(d => { if (d is elens) return false; messages.Add(d.Text); d.Close(); return true; });
 			elens el = Open(new elens());
 			// Rays start at the minimum ED (9 mm unless saved otherwise); the small outline needs less.
@@ -133,15 +146,59 @@ namespace MivaVan.Tests
 			}
 
 			Call(el, "EndingScan", null, new ImageScannedEventArgs(scan));
+			return el;
+		}
+
+		// The inside of the outline, at the scan's own scale.
+		static readonly double Inner = 7 - 6 * 25.4 / 600;
+
+		[Fact]
+		public void ScanOfABlueOutlineGivesItsShape()
+		{
+			List<string> messages = new List<string>();
+			elens el = Scan(ScanOfACircle(), messages);
 
 			Assert.Empty(messages);
 			Assert.Equal(DialogResult.OK, el.DialogResult);
 			Assert.Equal(512, el.l_Preview.pt.Length);
-			// The inside of the outline, drawn into a bitmap 0.3165 inch smaller: that much smaller.
-			double inner = (7 - 6 * 25.4 / 600) * (2100 - (int)(0.3165354330708661 * 600)) / 2100.0;
-			Assert.Equal(inner, el.l_Preview.ED, 0.15);
-			Assert.Equal(inner, el.l_Preview.A, 0.15);
-			Assert.Equal(inner, el.l_Preview.B, 0.15);
+			Assert.Equal(Inner, el.l_Preview.ED, 0.15);
+			Assert.Equal(Inner, el.l_Preview.A, 0.15);
+			Assert.Equal(Inner, el.l_Preview.B, 0.15);
+		}
+
+		[Fact]
+		public void ScanWithAFaintLowerHalfKeepsItsCentre()
+		{
+			// The lower half of the outline didn't come out; straight below the centre a pen mark
+			// touches the scan's lower edge (trimmed by 94 px at each edge, its last row is 2004).
+			elens el = Scan(ScanOfACircle(g =>
+			{
+				g.FillRectangle(Brushes.White, 0, 1050, 2100, 1050);
+				g.FillRectangle(Brushes.Blue, 1048, 2004, 5, 1);
+			}), new List<string>());
+
+			Assert.Equal(DialogResult.OK, el.DialogResult);
+			// The missing half takes the radius of the half that was found.
+			Assert.Equal(Inner, el.l_Preview.A, 0.15);
+			Assert.Equal(Inner, el.l_Preview.B, 0.15);
+		}
+
+		[Fact]
+		public void ScannedPixelsAreFoundAboveTwoGigabytes()
+		{
+			// A 24 bpp DIB as the scanner hands it over: a 40-byte header, then the pixels.
+			IntPtr dib = Marshal.AllocHGlobal(44);
+			try
+			{
+				Marshal.Copy(new byte[] { 40, 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1, 0, 24, 0 }.Concat(new byte[28]).ToArray(), 0, dib, 44);
+				Assert.True(dib.ToInt64() > int.MaxValue);
+				TwainMan tm = (TwainMan)FormatterServices.GetUninitializedObject(typeof(TwainMan));
+				Assert.Equal(dib + 40, Call(tm, "GetPixelInfo", dib));
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(dib);
+			}
 		}
 
 		[Fact]

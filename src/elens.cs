@@ -320,6 +320,7 @@ namespace MivaVan
 			// 
 			this.cb_TracingPoints.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.cb_TracingPoints.Location = new System.Drawing.Point(368, 24);
+			this.cb_TracingPoints.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_TracingPoints.Name = "cb_TracingPoints";
 			this.cb_TracingPoints.Size = new System.Drawing.Size(136, 21);
 			this.cb_TracingPoints.TabIndex = 9;
@@ -360,6 +361,7 @@ namespace MivaVan
 			// cb_DPI
 			// 
 			this.cb_DPI.Location = new System.Drawing.Point(112, 24);
+			this.cb_DPI.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_DPI.Name = "cb_DPI";
 			this.cb_DPI.Size = new System.Drawing.Size(144, 21);
 			this.cb_DPI.TabIndex = 2;

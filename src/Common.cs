@@ -151,9 +151,10 @@ namespace MivaVan
 		{
 			// チェック
 			using (RegistryKey Group =VerifyGroup_LocalMachine(GroupName))
-
+			{
 			// Preferencesを保存します。
 			Group.SetValue(KeyName, Value);
+			}
 		}
 
 

@@ -518,12 +518,12 @@ namespace MivaVan
 					lensViewSimple1.Invalidate();
 					lensViewSimple1.Update();
 
-					// The database login is the TracerJobs connection string of MivaVan.exe.config.
-					string szConnection = System.Configuration.ConfigurationManager.ConnectionStrings["TracerJobs"].ConnectionString;
 					// A failed statement ends the save with a message; the station is logged only
 					// after the tracing was saved.
 					try
 					{
+					// The database login is the TracerJobs connection string of MivaVan.exe.config.
+					string szConnection = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings["TracerJobs"].ConnectionString;
 					// The stored shape gets a leading line such as "DBL 18.00". A, B and ED are
 					// read from the view, which was given the rotated points.
 					SaveTracing(szConnection,jobnum,(decimal)lensViewSimple1.A, (decimal)lensViewSimple1.B, (decimal)lensViewSimple1.ED , dbl , "DBL " + dbl.ToString("F2") + "\r\n" + shape, j == null ? "" : j.OMA.OMAOriginalData, zdata);

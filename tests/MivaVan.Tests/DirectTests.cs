@@ -29,7 +29,7 @@ namespace MivaVan.Tests
 	public class DirectTests : ProgramTest, IClassFixture<SqlServerStandIn>
 	{
 		// The connection string of Form1.ElensIt, from the program's App.config.
-		static readonly string Db = ConfigurationManager.ConnectionStrings["TracerJobs"].ConnectionString;
+		static readonly string Db = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings["TracerJobs"].ConnectionString;
 
 		static object Sql(string statement)
 		{

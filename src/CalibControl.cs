@@ -36,27 +36,11 @@ namespace MivaVan {
         /// Measures the drawn glyph extent of the text, not the padded box MeasureString returns,
         /// so labels can be centred on their marks. A throwaway control supplies the Graphics. The
         /// layout box limits measurement to 1000 x 1000 pixels, the result is truncated to whole
-        /// pixels, and a null text throws at text.Length. The control, graphics, format and region
-        /// are released even when measuring fails.
+        /// pixels, and a null text throws at text.Length. Common measures it, releasing what it
+        /// made even when measuring fails.
         /// </summary>
         public int MeasureDisplayStringWidth (string text, Font font) {
-            Control c = new Control ();
-            Graphics g = c.CreateGraphics ();
-            StringFormat f = new StringFormat ();
-            try {
-            RectangleF r = new RectangleF (0, 0, 1000, 1000);
-            CharacterRange[] ranges = { new CharacterRange (0, text.Length) };
-            Region[] rgs = new Region[1];
-            f.SetMeasurableCharacterRanges (ranges);
-            rgs = g.MeasureCharacterRanges (text, font, r, f);
-            r = rgs[0].GetBounds (g);
-            rgs[0].Dispose ();
-            return (int)r.Width;
-            } finally {
-            f.Dispose ();
-            c.Dispose ();
-            g.Dispose ();
-            }
+            return Common.MeasureDisplayStringWidth (text, font);
         }
 
         protected override void OnPaint (PaintEventArgs e) {

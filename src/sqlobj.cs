@@ -190,14 +190,14 @@ namespace MivaVan {
 			cmd=new SqlCommand(sqlStmt, con);
             cmd.CommandTimeout = cmdTimeout;
             if (parms != null) cmd.Parameters.AddRange(parms);
-            // The identity is selected in the statement's own batch with scope_identity(): @@identity
-            // would give the key of a row that a trigger inserted. A failure to read it leaves
-            // iIdentity at -1.
-            if (GrabIdentity) cmd.CommandText += ";select scope_identity()";
             con.Open();
             if (!GrabIdentity)
                 cmd.ExecuteNonQuery();
             else {
+                // The identity is selected in the statement's own batch with scope_identity():
+                // @@identity would give the key of a row that a trigger inserted. A failure to read
+                // it leaves iIdentity at -1.
+                cmd.CommandText += ";select scope_identity()";
                 myReader=cmd.ExecuteReader();
                 try{
                     myReader.Read();                    

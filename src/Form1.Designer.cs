@@ -28,7 +28,7 @@ namespace MivaVan
             base.Dispose(disposing);
         }
 
-        #region V
+        #region Windows Form Designer generated code
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();

@@ -1101,7 +1101,7 @@ namespace MivaVan
 				if (UseSmoothing)
 				{
 					double averageerror = 0;
-					int cunt = 0;
+					int count = 0;
 					for (int i = 0; i < ptb.Length; i++)
 					{
 						// The first two and last two indexes are skipped so that i−1 and i+1 stay
@@ -1112,12 +1112,12 @@ namespace MivaVan
 							double m2 = Math.Sqrt(Math.Pow(pta[i-1].X,2) + Math.Pow(pta[i-1].Y,2));
 							double m3 = Math.Sqrt(Math.Pow(pta[i+1].X,2) + Math.Pow(pta[i+1].Y,2));
 							averageerror = averageerror + Math.Abs((((m2 + m3) / 2) ) - m); 
-							cunt = cunt + 1;
+							count = count + 1;
 						}
 					}
 					// The threshold is the mean deviation of each radius from its neighbours'
 					// average, plus 2 px. Only points beyond it are replaced.
-					averageerror = (averageerror/cunt) + 2;
+					averageerror = (averageerror/count) + 2;
 					for (int i = 0; i < ptb.Length; i++)
 					{
 						if ((i>1) && (i<ptb.Length - 2))

@@ -30,10 +30,10 @@ namespace MivaVan
 			{ 
 				//バージョンを取得
 				Assembly myAssemb=System.Reflection.Assembly.GetExecutingAssembly();
-				FileVersionInfo aa=FileVersionInfo.GetVersionInfo(myAssemb.Location);
+				FileVersionInfo versionInfo=FileVersionInfo.GetVersionInfo(myAssemb.Location);
 
 				// TitleBarの文章
-				TitleString="Northwind Tracer v"+	aa.FileVersion + " Copyright 1999-2008 Northwind, Inc.";
+				TitleString="Northwind Tracer v"+	versionInfo.FileVersion + " Copyright 1999-2008 Northwind, Inc.";
 			}
 
 			return TitleString;
@@ -70,11 +70,11 @@ namespace MivaVan
 		{
 
 			// Dummy Control
-			using (Control aa = new Control ())
+			using (Control control = new Control ())
 			{
 
 				// Diplayを測るには
-				Graphics graphics = aa.CreateGraphics();
+				Graphics graphics = control.CreateGraphics();
 
 				//------------------------------------------
 				// Display上に出力される
@@ -140,9 +140,7 @@ namespace MivaVan
 			using (RegistryKey Group = Registry.LocalMachine.OpenSubKey(GroupName))
 			{
 			// Preferencesを引っ張ってきます。
-			string Return = Group == null ? Default : (string)Group.GetValue(KeyName, Default);
-
-			return Return;
+			return Group == null ? Default : (string)Group.GetValue(KeyName, Default);
 			}
 		}
 

@@ -126,7 +126,7 @@ namespace MivaVan
 					if(this.WindowState == FormWindowState.Minimized)
 						this.ShowHideWindow();
 					this.Focus();
-					lensViewSimple1.jobnum = e.Message.ToString();
+					lensViewSimple1.jobnum = e.Message;
 					lensViewSimple1.blocked = true;
 
 					lensViewSimple1.Invalidate();

@@ -169,11 +169,10 @@ public class TwainMan : NativeWindow, IDisposable
 							// copy the image
 							if(GdiBmp != System.IntPtr.Zero)
 							{
-							    System.Type t = typeof(Bitmap);
 								Bitmap bit;
 								// The private static Bitmap.FromGDIplus wraps the native GDI+
 								// bitmap, and handlers receive a clone of it.
-								bit = (Bitmap) t.InvokeMember("FromGDIplus", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.InvokeMethod, null, null, new Object[] {GdiBmp});
+								bit = (Bitmap) typeof(Bitmap).InvokeMember("FromGDIplus", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.InvokeMethod, null, null, new Object[] {GdiBmp});
 								onImageScanned(new ImageScannedEventArgs((Bitmap)bit.Clone()));
 								bit.Dispose();
 							}

@@ -91,31 +91,31 @@ namespace MivaVan {
                 // Mode values match SqlObjMode. Any other value, including the 0 from GrabMode,
                 // runs nothing and leaves the connection unopened.
                 switch(mode) {
-                    case (1):
+                    case (int)SqlObjMode.Execute:
 						executeSql(sqlStmt, parms);
                         break;
-                    case (2):
+                    case (int)SqlObjMode.Reader:
 						execSqlReader(sqlStmt, parms);
                         break;
-                    case (3):
+                    case (int)SqlObjMode.DataSet:
 						execSqlDataSet(sqlStmt, MappingName);
                         break;
-                    case (4):
+                    case (int)SqlObjMode.ProcExecute:
 						executeProc(sqlStmt, parms);
                         break;
-                    case (5):
+                    case (int)SqlObjMode.ProcReader:
 						executeProcReader(sqlStmt, parms);
                         break;
-                    case (6):
+                    case (int)SqlObjMode.ProcDataSet:
 						executeProcDataSet(sqlStmt, MappingName, parms);
                         break;
-                    case (7):
+                    case (int)SqlObjMode.Scalar:
 						executeScalar(sqlStmt, parms);
                         break;
-                    case (8):
+                    case (int)SqlObjMode.ParamExecute:
 						executeSqlParam(sqlStmt, parms);
                         break;
-                    case (9):
+                    case (int)SqlObjMode.ParamScalar:
 						executeScalarParam(sqlStmt, parms);
                         break;
                 }
@@ -321,31 +321,31 @@ namespace MivaVan {
             Int32 retval=0;
             switch(mode){
                 case SqlObjMode.Execute:
-                    retval=1;
+                    retval=(int)SqlObjMode.Execute;
                     break;
                 case SqlObjMode.Reader:
-                    retval=2;
+                    retval=(int)SqlObjMode.Reader;
                     break;
                 case SqlObjMode.DataSet:
-                    retval=3;
+                    retval=(int)SqlObjMode.DataSet;
                     break;
                 case SqlObjMode.ProcExecute:
-                    retval=4;
+                    retval=(int)SqlObjMode.ProcExecute;
                     break;
                 case SqlObjMode.ProcReader:
-                    retval=5;
+                    retval=(int)SqlObjMode.ProcReader;
                     break;
                 case SqlObjMode.ProcDataSet:
-                    retval=6;
+                    retval=(int)SqlObjMode.ProcDataSet;
                     break;
                 case SqlObjMode.Scalar:
-                    retval=7;
+                    retval=(int)SqlObjMode.Scalar;
                     break;
                 case SqlObjMode.ParamExecute:
-                    retval=8;
+                    retval=(int)SqlObjMode.ParamExecute;
                     break;
                 case SqlObjMode.ParamScalar:
-                    retval=9;
+                    retval=(int)SqlObjMode.ParamScalar;
                     break;
             }
             return retval;
